@@ -375,7 +375,7 @@ namespace y42Tools
                 var ak = JsonConvert.DeserializeAnonymousType(resp.Content, new { nummer = "" });
                 return ak.nummer;
             }
-            catch (WebException)
+            catch (Exception)
             {
                 return "";
             }

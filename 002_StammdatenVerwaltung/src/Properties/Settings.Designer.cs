@@ -10,5 +10,29 @@ namespace StammdatenVerwaltung.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string BilderRoot {
+            get {
+                return ((string)(this["BilderRoot"]));
+            }
+            set {
+                this["BilderRoot"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public decimal BilderMaxSize {
+            get {
+                return ((decimal)(this["BilderMaxSize"]));
+            }
+            set {
+                this["BilderMaxSize"] = value;
+            }
+        }
     }
 }

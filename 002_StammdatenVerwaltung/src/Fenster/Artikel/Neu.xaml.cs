@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using StammdatenVerwaltung.Auswahl;
-
 using Npgsql;
 
 using Dapper;

@@ -10,6 +10,8 @@ using y42Tools.Models.Std;
 
 namespace StammdatenVerwaltung.Fenster.Marktplaetze
 {
+    using Lager = y42Tools.Models.Std.Lager;
+
     /// <summary>
     /// Interaktionslogik für LagerAuswaehlen.xaml
     /// </summary>

@@ -12,6 +12,8 @@ using System.Windows.Threading;
 
 namespace StammdatenVerwaltung.UserKomponenten.Artikel
 {
+    using Lager = y42Tools.Models.Std.Lager;
+
     /// <summary>
     /// Interaktionslogik für Uebersicht.xaml
     /// </summary>

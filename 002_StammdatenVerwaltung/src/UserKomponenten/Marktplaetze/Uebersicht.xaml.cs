@@ -14,6 +14,8 @@ using Dapper;
 
 namespace StammdatenVerwaltung.UserKomponenten.Marktplaetze
 {
+  using Lager = y42Tools.Models.Std.Lager;
+
   /// <summary>
   /// Interaktionslogik für Uebersicht.xaml
   /// </summary>

@@ -1,0 +1,20 @@
+using System;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace y42Tools.Models.Std
+{
+    [Table("preislisten", Schema = "std")]
+    public class Preisliste
+    {
+        public Int64 Id { get; set; }
+        public String Name { get; set; }
+        public String Bemerkung { get; set; }
+        [Column("hat_automatik")]
+        public Int32 HatAutomatik { get; set; }
+        [Column("ist_brutto")]
+        public Int32 IstBrutto { get; set; }
+        [Column("import_kennung")]
+        public String ImportKennung { get; set; }
+        public String Script { get; set; }
+    }
+}
