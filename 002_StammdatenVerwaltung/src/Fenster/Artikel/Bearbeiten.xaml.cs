@@ -72,11 +72,11 @@ namespace StammdatenVerwaltung.Fenster.Artikel
                 // Master-Artikel laden
                 conn.Open();
                 // VarianteVonId points at the master, so master stays null for an article that is
-                // not a variant. The variant list is queried with the same id, which means it
-                // holds the siblings of the shown article rather than its own variants.
+                // not a variant. The variant list is queried with the master's id, which for a
+                // master article is its own id.
                 master = conn.Get<Artikel>(daten.VarianteVonId);
                 // alle Varianten laden
-                varianten = conn.GetList<Artikel>("where variante_von_id = @id", new { id = daten.VarianteVonId });
+                varianten = conn.GetList<Artikel>("where variante_von_id = @id", new { id = daten.VarianteVonId ?? daten.Id });
             }
 
             // gibt es einen Master oder eine Variante? dann Hinweis anzeigen
@@ -409,8 +409,7 @@ namespace StammdatenVerwaltung.Fenster.Artikel
 
         /// <summary>
         /// The duplicate check runs before the form values are copied, so it tests the article
-        /// number as loaded, not the one just typed. LIKE makes % and _ in the number act as
-        /// wildcards.
+        /// number as typed. LIKE makes % and _ in the number act as wildcards.
         /// </summary>
         private void Button_Ok_Click(object sender, RoutedEventArgs e)
         {
@@ -418,7 +417,7 @@ namespace StammdatenVerwaltung.Fenster.Artikel
             {
                 conn.Open();
                 if (conn.RecordCount<Artikel>("Where artikelnummer like @nummer and id != @id",
-                                        new { nummer = daten.Artikelnummer, id = daten.Id }) > 0)
+                                        new { nummer = artikelnummer.Text, id = daten.Id }) > 0)
                 {
                     MessageBox.Show("Es existiert bereits ein Artikel mit dieser Artikelnummer." +
                                      "\n\nBitte ändern Sie die Artikelnummer entsprechend ab.",

@@ -120,8 +120,8 @@ namespace StammdatenVerwaltung.Fenster.Lager
           // Only Artikel is shortened, because it is the only model type in this script's
           // signature.
           var txt = err.ErrorText.Replace("y42Tools.Models.Std.Artikel", "Y42Artikel");
-          // The 9 subtracted maps the line back to the admin's text rather than the wrapper.
-          msg += $"Zeile: {err.Line - 9} Spalte: {err.Column} Fehler: {err.ErrorNumber}\n{txt}\n\n";
+          // The 11 subtracted maps the line back to the admin's text rather than the wrapper.
+          msg += $"Zeile: {err.Line - 11} Spalte: {err.Column} Fehler: {err.ErrorNumber}\n{txt}\n\n";
         }
         MessageBox.Show($"In Ihrem Automatik-Skript wurde mindestens ein Fehler gefunden:\n\n{msg}",
           "Skript-Fehler gefunden", MessageBoxButton.OK, MessageBoxImage.Information);

@@ -76,9 +76,9 @@ namespace StammdatenVerwaltung.Fenster.Marktplaetze
           // Full type names are replaced with the short names shown in the editor.
           txt = txt.Replace("y42Tools.Models.Std.Artikel", "Y42Artikel");
           txt = txt.Replace("y42Tools.Models.Std.Marke", "Y42Marke");
-          // Error lines refer to the wrapped code, so 9 is subtracted to point into the admin's
+          // Error lines refer to the wrapped code, so 11 is subtracted to point into the admin's
           // text.
-          msg += $"Zeile: {err.Line - 9} Spalte: {err.Column} Fehler: {err.ErrorNumber}\n{txt}\n\n";
+          msg += $"Zeile: {err.Line - 11} Spalte: {err.Column} Fehler: {err.ErrorNumber}\n{txt}\n\n";
         }
         MessageBox.Show($"In Ihrem Automatik-Skript wurde mindestens ein Fehler gefunden:\n\n{msg}",
           "Skript-Fehler gefunden", MessageBoxButton.OK, MessageBoxImage.Information);

@@ -110,7 +110,7 @@ namespace StammdatenVerwaltung.Fenster.Preislisten
                 string fehler = "";
                 foreach (System.CodeDom.Compiler.CompilerError err in compilerErrors)
                 {
-                    string fehler2 = err.ErrorText.Replace("y42Tools.Models.Artikel", "Y42Artikel");
+                    string fehler2 = err.ErrorText.Replace("y42Tools.Models.Std.Artikel", "Y42Artikel");
                     // The body starts after nine lines of wrapper code, so subtracting 9 gives the
                     // line number as typed in the text box.
                     fehler = fehler + "Zeile: " + (err.Line - 9) + " Spalte: " + err.Column + " Fehler: " + err.ErrorNumber + "\n" + fehler2 + "\n\n";

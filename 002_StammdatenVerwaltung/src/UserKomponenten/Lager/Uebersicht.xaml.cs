@@ -207,7 +207,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Lager
         // prüfen ob noch Artikel auf dem Lager gelistet sind
         var countArtikel = Dapper.SimpleCRUD
                 .RecordCount<y42Tools.Models.Std.ArtikelLagerR>(dbcon
-                  , new { id = dvrow["id"] });
+                  , new { IdLager = dvrow["id"] });
        
         // Mindestens ein Artikel gefunden
         if (countArtikel > 0)

@@ -216,7 +216,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Lieferanten
         // verknüpft ist
         var countArtikel = Dapper.SimpleCRUD
                 .RecordCount<y42Tools.Models.Std.Artikel>(dbcon
-                  , new { id = dvrow["id"] });
+                  , new { HauptlieferantId = dvrow["id"] });
 
         // Mindestens ein Artikel gefunden
         if (countArtikel > 0)

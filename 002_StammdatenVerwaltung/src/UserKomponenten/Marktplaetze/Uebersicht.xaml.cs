@@ -101,6 +101,11 @@ namespace StammdatenVerwaltung.UserKomponenten.Marktplaetze
       HoleMarktplaetze(id);
     }
 
+    private void Nav_neu_Click(object sender, RoutedEventArgs e)
+    {
+      BearbeiteMarktplaetze(true);
+    }
+
     private void Nav_bearbeiten_Click(object sender, RoutedEventArgs e)
     {
       BearbeiteMarktplaetze();
