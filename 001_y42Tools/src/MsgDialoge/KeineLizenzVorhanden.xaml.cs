@@ -11,7 +11,7 @@ namespace y42Tools.MsgDialoge
         public KeineLizenzVorhanden(String programm, Int32 anzahlLizenzen)
         {
             InitializeComponent();
-            text.Text = "Für das yanis42-Modul " + programm + " sind " + anzahlLizenzen + " Arbeitsplätze lizenziert. Sie werden alle gerade verwendet.\n\n"
+            text.Text = "Für das Modul " + programm + " sind " + anzahlLizenzen + " Arbeitsplätze lizenziert. Sie werden alle gerade verwendet.\n\n"
                 + "Sie können eine weitere Lizenz aktivieren.";
         }
     }

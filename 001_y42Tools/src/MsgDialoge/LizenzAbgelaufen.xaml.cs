@@ -13,7 +13,7 @@ namespace y42Tools.MsgDialoge
         public LizenzAbgelaufen(String programm)
         {
             InitializeComponent();
-            text.Text = "Die Lizenz des yanis42-Moduls " + programm + " ist abgelaufen.\n\n"
+            text.Text = "Die Lizenz des Moduls " + programm + " ist abgelaufen.\n\n"
                 + "Sie können das Modul nur lesend verwenden oder eine Lizenz neu aktivieren.";
         }
 

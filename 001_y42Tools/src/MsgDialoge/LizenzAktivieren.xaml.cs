@@ -16,7 +16,7 @@ namespace y42Tools.MsgDialoge
         {
             InitializeComponent();
             kennung = installationskennung;
-            text.Text = "Für das yanis42-Modul " + programm + " ist keine gültige Lizenz vorhanden. Bitte geben Sie Ihren Aktivierungsschlüssel ein.";
+            text.Text = "Für das Modul " + programm + " ist keine gültige Lizenz vorhanden. Bitte geben Sie Ihren Aktivierungsschlüssel ein.";
             textBox_kennung.Text = kennung;
             schluessel.Text = prefix;
             schluessel.Focus();
