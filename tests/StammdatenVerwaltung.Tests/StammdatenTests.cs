@@ -117,8 +117,8 @@ namespace StammdatenVerwaltung.Tests
                 var marke = new Marke() { Name = Name() };
                 marke.Id = conn.Insert(marke).Value;
 
-                Assert.Equal(0, conn.RecordCount<Marke>("Where name like @name and id != @id", new { name = marke.Name, id = marke.Id }));
-                Assert.Equal(1, conn.RecordCount<Marke>("Where name like @name and id != @id", new { name = marke.Name, id = 0L }));
+                Assert.Equal(0, conn.RecordCount<Marke>("Where name = @name and id != @id", new { name = marke.Name, id = marke.Id }));
+                Assert.Equal(1, conn.RecordCount<Marke>("Where name = @name and id != @id", new { name = marke.Name, id = 0L }));
             }
         }
 

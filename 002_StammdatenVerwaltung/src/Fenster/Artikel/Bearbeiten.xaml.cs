@@ -248,15 +248,13 @@ namespace StammdatenVerwaltung.Fenster.Artikel
                 conn.Open();
 
                 DataTable dtbResult = new DataTable();
-                // The filter on id_artikel sits in the WHERE clause, so warehouses with no row for
-                // this article drop out despite the left join.
+                // The filter on id_artikel sits in the join, so warehouses with no row for this
+                // article stay in the list with an empty stock.
                 string query = "select l.id, l.name, l.hat_automatik," +
                         " '' as automatikicon_source, " +
                         " r.bestand " +
                         "  from " +
-                        "   (std.lager l left join std.artikel_lager_r r on l.id = r.id_lager) " +
-                        "where " +
-                        "  id_artikel = @ida";
+                        "   (std.lager l left join std.artikel_lager_r r on l.id = r.id_lager and r.id_artikel = @ida) ";
                 using (NpgsqlCommand cmd = new NpgsqlCommand(query, conn))
                 {
                     cmd.Parameters.AddWithValue("ida", daten.Id);
@@ -317,9 +315,8 @@ namespace StammdatenVerwaltung.Fenster.Artikel
                         " '' as automatikicon_source, " +
                         " r.anzahl, r.preis, r.referenzpreis " +
                         "  from " +
-                        "   (std.preislisten p left join std.artikel_preislisten_r r on p.id = r.id_preisliste) " +
-                        "where " +
-                        "  id_artikel = @ida order by p.name, r.anzahl";
+                        "   (std.preislisten p left join std.artikel_preislisten_r r on p.id = r.id_preisliste and r.id_artikel = @ida) " +
+                        "order by p.name, r.anzahl";
                 using (NpgsqlCommand cmd = new NpgsqlCommand(query, conn))
                 {
                     cmd.Parameters.AddWithValue("ida", daten.Id);
@@ -409,14 +406,14 @@ namespace StammdatenVerwaltung.Fenster.Artikel
 
         /// <summary>
         /// The duplicate check runs before the form values are copied, so it tests the article
-        /// number as typed. LIKE makes % and _ in the number act as wildcards.
+        /// number as typed.
         /// </summary>
         private void Button_Ok_Click(object sender, RoutedEventArgs e)
         {
             using (NpgsqlConnection conn = new NpgsqlConnection(DB.ConnectionString))
             {
                 conn.Open();
-                if (conn.RecordCount<Artikel>("Where artikelnummer like @nummer and id != @id",
+                if (conn.RecordCount<Artikel>("Where artikelnummer = @nummer and id != @id",
                                         new { nummer = artikelnummer.Text, id = daten.Id }) > 0)
                 {
                     MessageBox.Show("Es existiert bereits ein Artikel mit dieser Artikelnummer." +
@@ -486,8 +483,11 @@ namespace StammdatenVerwaltung.Fenster.Artikel
             using (NpgsqlConnection conn = new NpgsqlConnection(DB.ConnectionString))
             {
                 conn.Open();
-                // Only Update is called, so an article opened with id 0 is never inserted here.
-                conn.Update(daten);
+                // An article opened with id 0 is new and is inserted; a loaded one is updated.
+                if (daten.Id > 0)
+                    conn.Update(daten);
+                else
+                    conn.Insert(daten);
             }
 
             Close();

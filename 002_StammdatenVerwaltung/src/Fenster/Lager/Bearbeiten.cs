@@ -110,7 +110,7 @@ namespace StammdatenVerwaltung.Fenster.Lager
                 }
 
                 // Nur den Datensatz mit dieser Id kann es bereits geben!
-                var ct = cn.RecordCount<y42Tools.Models.Std.Lager>("Where name like @name and id != @id", new { name=daten.Name, id=daten.Id });
+                var ct = cn.RecordCount<y42Tools.Models.Std.Lager>("Where name = @name and id != @id", new { name=daten.Name, id=daten.Id });
 
                 if (ct > 0)
                 {

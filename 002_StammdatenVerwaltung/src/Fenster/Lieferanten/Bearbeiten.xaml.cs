@@ -108,8 +108,8 @@ namespace StammdatenVerwaltung.Fenster.Lieferanten
                     return;
                 }
 
-                // Name must be unique among other suppliers; "like" treats % and _ as wildcards.
-                if (c.RecordCount<Lieferant>("Where name like @name and id != @id", new { name = daten.Name, id = daten.Id }) > 0)
+                // Name must be unique among other suppliers.
+                if (c.RecordCount<Lieferant>("Where name = @name and id != @id", new { name = daten.Name, id = daten.Id }) > 0)
                 {
                     MessageBox.Show("Ein Lieferant mit diesem Namen existiert bereits.\n\nBitte ändern Sie den Namen entsprechend ab.", "Lieferant bereits vorhanden", MessageBoxButton.OK, MessageBoxImage.Hand);
                     name.Focus();
@@ -120,10 +120,10 @@ namespace StammdatenVerwaltung.Fenster.Lieferanten
                 if (!string.IsNullOrWhiteSpace(daten.Kennung))
                 {
 
-                    if (c.RecordCount<Lieferant>("Where kennung like @kennung and id != @id", new { kennung = daten.Kennung, id = daten.Id }) > 0)
+                    if (c.RecordCount<Lieferant>("Where kennung = @kennung and id != @id", new { kennung = daten.Kennung, id = daten.Id }) > 0)
                     {
                         MessageBox.Show("Ein Lieferant mit dieser Kennung existiert bereits.\n\nBitte ändern Sie die Kennung entsprechend ab.", "Lieferant bereits vorhanden", MessageBoxButton.OK, MessageBoxImage.Hand);
-                        name.Focus();
+                        kennung.Focus();
                         return;
                     }
                 }

@@ -61,7 +61,7 @@ namespace StammdatenVerwaltung.Fenster.Marken
         }
         // id != current id leaves the record itself out so saving an unchanged name passes; a new
         // brand with Id 0 checks against every row.
-        if (conn.RecordCount<Marke>("Where name like @name and id != @id", new { name = daten.Name, id = daten.Id }) > 0)
+        if (conn.RecordCount<Marke>("Where name = @name and id != @id", new { name = daten.Name, id = daten.Id }) > 0)
         {
           MessageBox.Show("Eine Marke mit diesem Namen existiert bereits.\n\nBitte ändern Sie den Namen entsprechend ab.", "Marke bereits vorhanden", MessageBoxButton.OK, MessageBoxImage.Hand);
           name.Focus();

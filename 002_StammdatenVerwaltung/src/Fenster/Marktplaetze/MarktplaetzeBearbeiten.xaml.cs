@@ -213,18 +213,18 @@ namespace StammdatenVerwaltung.Fenster.Marktplaetze
         daten.Name = name.Text;
         daten.Bemerkung = bemerkung.Text;
 
-        // Each slot is unboxed straight to long. A slot whose SelectedValue is null throws here.
-        daten.PreislisteId = (long)preisliste_1_id.SelectedValue;
-        daten.Preisliste2Id = (long)preisliste_2_id.SelectedValue;
-        daten.Preisliste3Id = (long)preisliste_3_id.SelectedValue;
-        daten.Preisliste4Id = (long)preisliste_4_id.SelectedValue;
-        daten.Preisliste5Id = (long)preisliste_5_id.SelectedValue;
+        // A slot with nothing selected (its stored id is not in the list) keeps its stored id.
+        daten.PreislisteId = (long?)preisliste_1_id.SelectedValue ?? daten.PreislisteId;
+        daten.Preisliste2Id = (long?)preisliste_2_id.SelectedValue ?? daten.Preisliste2Id;
+        daten.Preisliste3Id = (long?)preisliste_3_id.SelectedValue ?? daten.Preisliste3Id;
+        daten.Preisliste4Id = (long?)preisliste_4_id.SelectedValue ?? daten.Preisliste4Id;
+        daten.Preisliste5Id = (long?)preisliste_5_id.SelectedValue ?? daten.Preisliste5Id;
 
-        daten.LagerId = (long)lager_1_id.SelectedValue;
-        daten.Lager2Id = (long)lager_2_id.SelectedValue;
-        daten.Lager3Id = (long)lager_3_id.SelectedValue;
-        daten.Lager4Id = (long)lager_4_id.SelectedValue;
-        daten.Lager5Id = (long)lager_5_id.SelectedValue;
+        daten.LagerId = (long?)lager_1_id.SelectedValue ?? daten.LagerId;
+        daten.Lager2Id = (long?)lager_2_id.SelectedValue ?? daten.Lager2Id;
+        daten.Lager3Id = (long?)lager_3_id.SelectedValue ?? daten.Lager3Id;
+        daten.Lager4Id = (long?)lager_4_id.SelectedValue ?? daten.Lager4Id;
+        daten.Lager5Id = (long?)lager_5_id.SelectedValue ?? daten.Lager5Id;
 
         // Pflichtfeldprüfung
         if (String.IsNullOrWhiteSpace(daten.Name))
@@ -235,9 +235,9 @@ namespace StammdatenVerwaltung.Fenster.Marktplaetze
           return;
         }
 
-        // Duplicate check with the same LIKE semantics as in the new window. The own id is
+        // Duplicate check as in the new window. The own id is
         // excluded so the unchanged name passes.
-        int count = conn.RecordCount<Marktplatz>("Where name like @name and id != @id", new { name = daten.Name, id = daten.Id });
+        int count = conn.RecordCount<Marktplatz>("Where name = @name and id != @id", new { name = daten.Name, id = daten.Id });
         if (count > 0)
         {
           MessageBox.Show("Ein Marktplatz mit diesem Namen existiert bereits.\n\nBitte ändern Sie den Namen entsprechend ab.",

@@ -71,9 +71,9 @@ namespace StammdatenVerwaltung.Fenster.Marktplaetze
           return;
         }
 
-        // The name goes in as a LIKE pattern, so % and _ in it act as wildcards. The id filter
-        // excludes the record itself, which matters when the same check is used for editing.
-        int count = conn.RecordCount<Marktplatz>("Where name like @name and id != @id", new { name = daten.Name, id = daten.Id });
+        // The id filter excludes the record itself, which matters when the same check is used for
+        // editing.
+        int count = conn.RecordCount<Marktplatz>("Where name = @name and id != @id", new { name = daten.Name, id = daten.Id });
         if (count > 0)
         {
           MessageBox.Show("Ein Marktplatz mit diesem Namen existiert bereits.\n\nBitte ändern Sie den Namen entsprechend ab.",

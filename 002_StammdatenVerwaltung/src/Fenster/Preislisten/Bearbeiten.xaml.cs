@@ -111,9 +111,8 @@ namespace StammdatenVerwaltung.Fenster.Preislisten
                     return;
                 }
 
-                // Name must be unique among other lists; "like" treats % and _ in the name as
-                // wildcards.
-                if (c.RecordCount<Preisliste>("Where name like @name and id != @id", new { name = daten.Name, id = daten.Id }) > 0)
+                // Name must be unique among other lists.
+                if (c.RecordCount<Preisliste>("Where name = @name and id != @id", new { name = daten.Name, id = daten.Id }) > 0)
                 {
                     MessageBox.Show("Eine Preisliste mit diesem Namen existiert bereits.\n\nBitte ändern Sie den Namen entsprechend ab.", "Preisliste bereits vorhanden", MessageBoxButton.OK, MessageBoxImage.Hand);
                     name.Focus();

@@ -62,7 +62,8 @@ namespace StammdatenVerwaltung.Fenster.Steuersaetze
                 // Convert.ToInt16 throws OverflowException when the control holds a value outside
                 // the short range.
                 daten.Kennung = Convert.ToInt16(kennung.Value);
-                daten.GueltigAb = gueltigAb.SelectedDate.Value;
+                // An emptied date picker keeps the date that was loaded.
+                daten.GueltigAb = gueltigAb.SelectedDate ?? daten.GueltigAb;
                 daten.Satz = steuersatz.Value;
 
                 // A new record still has Id 0, so it is inserted; a loaded one is updated.

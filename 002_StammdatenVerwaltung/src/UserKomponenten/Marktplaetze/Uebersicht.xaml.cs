@@ -183,9 +183,9 @@ Bitte legen Sie zuerst ein Automatik-Lager an und versuchen Sie es danach erneut
         var row = dataGrid_Lager.SelectedItem as DataRowView;
         if (row == null)
           return;
-        // Counts articles in the marketplace's store, and only where that store has hat_automatik
-        // = 0; any such article blocks the delete.
-        using (var query = new NpgsqlCommand(@"select count(*) from ((std.artikel_lager_r AS alr INNER JOIN std.lager AS l on  alr.id_lager = l.id) INNER JOIN std.marktplaetze AS mp on mp.lager_id = l.id)WHERE mp.id = @idm AND l.hat_automatik = 0", conn))
+        // Counts articles in the marketplace's automatic store (hat_automatik = 1, the only kind
+        // a marketplace can link); any such article blocks the delete.
+        using (var query = new NpgsqlCommand(@"select count(*) from ((std.artikel_lager_r AS alr INNER JOIN std.lager AS l on  alr.id_lager = l.id) INNER JOIN std.marktplaetze AS mp on mp.lager_id = l.id)WHERE mp.id = @idm AND l.hat_automatik = 1", conn))
         {
           query.Parameters.AddWithValue("@idm", row["id"]);
           if(Convert.ToInt32(query.ExecuteScalar()) > 0)
