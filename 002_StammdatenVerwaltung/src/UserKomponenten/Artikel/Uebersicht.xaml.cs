@@ -63,7 +63,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
             }
 
             // Choosing this entry raises SelectionChanged. While the constructor runs,
-            // dataGrid_Gruppen already exists, so that handler reloads the list once before
+            // dataGrid_Artikel already exists, so that handler reloads the list once before
             // HoleArtikel is called.
             comboBox_Lager.SelectedValue = 0;
         }
@@ -76,11 +76,11 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
         private void HoleArtikel(int id = 0)
         {
             var sortierung = "";
-            if (dataGrid_Gruppen.ItemsSource != null)
+            if (dataGrid_Artikel.ItemsSource != null)
             {
                 // The sort expression is taken from the old view before ItemsSource is replaced,
                 // because the new DataView starts unsorted.
-                sortierung = (dataGrid_Gruppen.ItemsSource as DataView).Sort;
+                sortierung = (dataGrid_Artikel.ItemsSource as DataView).Sort;
             }
 
             using (var conn = new NpgsqlConnection(DB.ConnectionString))
@@ -133,21 +133,21 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
                     adapter.Fill(dataGridTable);
                 }
 
-                dataGrid_Gruppen.ItemsSource = dataGridTable.DefaultView;
+                dataGrid_Artikel.ItemsSource = dataGridTable.DefaultView;
             }
 
             // The saved sort is applied before the search for the row to select, so that
             // SelectedItem refers to the reordered view.
-            GUI.SortDataGrid(dataGrid_Gruppen, sortierung);
+            GUI.SortDataGrid(dataGrid_Artikel, sortierung);
 
-            foreach (var item in dataGrid_Gruppen.Items)
+            foreach (var item in dataGrid_Artikel.Items)
             {
                 // The id is compared as text, which avoids depending on the numeric type the
                 // adapter used for the column.
                 if ((item as DataRowView).Row["id"].ToString() == id.ToString())
                 {
-                    dataGrid_Gruppen.SelectedItem = item;
-                    dataGrid_Gruppen.Focus();
+                    dataGrid_Artikel.SelectedItem = item;
+                    dataGrid_Artikel.Focus();
                     break;
                 }
             }
@@ -157,37 +157,37 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
 
         private void Nav_anfang_Click(object sender, RoutedEventArgs e)
         {
-            dataGrid_Gruppen.SelectedIndex = 0;
+            dataGrid_Artikel.SelectedIndex = 0;
         }
 
         private void Nav_vor_Click(object sender, RoutedEventArgs e)
         {
             // Moves forward only while there is a next row, so SelectedIndex never goes past the
             // last item.
-            if ((dataGrid_Gruppen.Items.Count - 1) > dataGrid_Gruppen.SelectedIndex)
+            if ((dataGrid_Artikel.Items.Count - 1) > dataGrid_Artikel.SelectedIndex)
             {
-                dataGrid_Gruppen.SelectedIndex = dataGrid_Gruppen.SelectedIndex + 1;
+                dataGrid_Artikel.SelectedIndex = dataGrid_Artikel.SelectedIndex + 1;
             }
         }
 
         private void Nav_zurueck_Click(object sender, RoutedEventArgs e)
         {
-            if (dataGrid_Gruppen.SelectedIndex > 0)
+            if (dataGrid_Artikel.SelectedIndex > 0)
             {
-                dataGrid_Gruppen.SelectedIndex = dataGrid_Gruppen.SelectedIndex - 1;
+                dataGrid_Artikel.SelectedIndex = dataGrid_Artikel.SelectedIndex - 1;
             }
         }
 
         private void Nav_ende_Click(object sender, RoutedEventArgs e)
         {
             // On an empty grid this sets -1, which clears the selection.
-            dataGrid_Gruppen.SelectedIndex = dataGrid_Gruppen.Items.Count - 1;
+            dataGrid_Artikel.SelectedIndex = dataGrid_Artikel.Items.Count - 1;
         }
 
         private void Nav_reload_Click(object sender, RoutedEventArgs e)
         {
-            var id = dataGrid_Gruppen.SelectedItem == null ? 0
-                : Convert.ToInt32((dataGrid_Gruppen.SelectedItem as DataRowView).Row["id"]);
+            var id = dataGrid_Artikel.SelectedItem == null ? 0
+                : Convert.ToInt32((dataGrid_Artikel.SelectedItem as DataRowView).Row["id"]);
 
             HoleArtikel(id);
         }
@@ -202,9 +202,9 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
             this.BearbeiteArtikel();
         }
 
-        private void DataGrid_Gruppen_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void DataGrid_Artikel_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            if (dataGrid_Gruppen.SelectedItem != null)
+            if (dataGrid_Artikel.SelectedItem != null)
             {
                 this.BearbeiteArtikel();
             }
@@ -235,7 +235,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
             {
                 // Callers reach this only with a selected row: the Bearbeiten button is enabled
                 // only when SelectedIndex is not -1, and double-click checks SelectedItem.
-                id = Convert.ToInt32((dataGrid_Gruppen.SelectedItem as DataRowView).Row["id"]);
+                id = Convert.ToInt32((dataGrid_Artikel.SelectedItem as DataRowView).Row["id"]);
             }
 
             var dialog = new Fenster.Artikel.Bearbeiten(id);
@@ -248,7 +248,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
 
         private void Nav_loeschen_Click(object sender, RoutedEventArgs e)
         {
-            var row = dataGrid_Gruppen.SelectedItem as DataRowView;
+            var row = dataGrid_Artikel.SelectedItem as DataRowView;
 
             if (row == null)
                 return;
@@ -264,11 +264,11 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
                     conn.Delete<y42Tools.Models.Std.Artikel>(row["id"]);
                 }
 
-                (dataGrid_Gruppen.ItemsSource as DataView).Table.Rows.Remove(row.Row);
+                (dataGrid_Artikel.ItemsSource as DataView).Table.Rows.Remove(row.Row);
             }
         }
 
-        private void DataGrid_Gruppen_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void DataGrid_Artikel_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             UpdateGUI();
         }
@@ -277,15 +277,15 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
         {
             // Each pair shares one condition. With no selection (-1), both "first" and "last" stay
             // enabled.
-            GUI.AktiviereButton(nav_anfang, dataGrid_Gruppen.SelectedIndex != 0);
+            GUI.AktiviereButton(nav_anfang, dataGrid_Artikel.SelectedIndex != 0);
             GUI.AktiviereButton(nav_zurueck, nav_anfang.IsEnabled);
-            GUI.AktiviereButton(nav_ende, dataGrid_Gruppen.SelectedIndex != dataGrid_Gruppen.Items.Count - 1);
+            GUI.AktiviereButton(nav_ende, dataGrid_Artikel.SelectedIndex != dataGrid_Artikel.Items.Count - 1);
             GUI.AktiviereButton(nav_vor, nav_ende.IsEnabled);
-            GUI.AktiviereButton(nav_bearbeiten, dataGrid_Gruppen.SelectedIndex != -1);
+            GUI.AktiviereButton(nav_bearbeiten, dataGrid_Artikel.SelectedIndex != -1);
             GUI.AktiviereButton(nav_loeschen, nav_bearbeiten.IsEnabled);
         }
 
-        private void DataGrid_Gruppen_Sorting(object sender, DataGridSortingEventArgs e)
+        private void DataGrid_Artikel_Sorting(object sender, DataGridSortingEventArgs e)
         {
             // Deferred via the dispatcher because the grid applies the new sort only after this
             // event. Running UpdateGUI immediately would see the old indices.
@@ -308,9 +308,9 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
 
             var id = 0;
 
-            if (dataGrid_Gruppen.SelectedItem != null)
+            if (dataGrid_Artikel.SelectedItem != null)
             {
-                id = Convert.ToInt32((dataGrid_Gruppen.SelectedItem as DataRowView).Row["id"]);
+                id = Convert.ToInt32((dataGrid_Artikel.SelectedItem as DataRowView).Row["id"]);
             }
 
             HoleArtikel(id);
@@ -318,9 +318,9 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
 
         private void Suche_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // TextChanged can fire during InitializeComponent, before dataGrid_Gruppen has been
+            // TextChanged can fire during InitializeComponent, before dataGrid_Artikel has been
             // assigned.
-            if (dataGrid_Gruppen == null)
+            if (dataGrid_Artikel == null)
                 return;
 
             DispatcherTimerSuche.Stop();
@@ -332,14 +332,14 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
         {
             // The same guard applies here. This also lets FuelleLagerListe run inside the
             // constructor after InitializeComponent has finished.
-            if (dataGrid_Gruppen == null)
+            if (dataGrid_Artikel == null)
                 return;
 
             var id = 0;
 
-            if (dataGrid_Gruppen.SelectedItem != null)
+            if (dataGrid_Artikel.SelectedItem != null)
             {
-                id = Convert.ToInt32((dataGrid_Gruppen.SelectedItem as DataRowView).Row["id"]);
+                id = Convert.ToInt32((dataGrid_Artikel.SelectedItem as DataRowView).Row["id"]);
             }
 
             HoleArtikel(id);

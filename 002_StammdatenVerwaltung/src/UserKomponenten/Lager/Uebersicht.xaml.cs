@@ -162,7 +162,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Lager
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private void DataGrid_Gruppen_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+    private void DataGrid_Lager_MouseDoubleClick(object sender, MouseButtonEventArgs e)
     {
       BearbeiteLager();
     }
@@ -275,7 +275,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Lager
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private void DataGrid_Gruppen_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void DataGrid_Lager_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       UpdateGUI();
     }

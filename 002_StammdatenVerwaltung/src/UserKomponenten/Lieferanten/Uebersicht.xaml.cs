@@ -168,7 +168,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Lieferanten
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private void DataGrid_Gruppen_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+    private void DataGrid_Lieferanten_MouseDoubleClick(object sender, MouseButtonEventArgs e)
     {
       BearbeiteLieferanten();
     }
@@ -260,7 +260,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Lieferanten
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private void DataGrid_Gruppen_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void DataGrid_Lieferanten_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       UpdateGUI();
     }
@@ -295,7 +295,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Lieferanten
     /// </summary>
     /// <param name="sender"></param>
     /// <param name="e"></param>
-    private void DataGrid_Gruppen_Sorting(object sender, DataGridSortingEventArgs e)
+    private void DataGrid_Lieferanten_Sorting(object sender, DataGridSortingEventArgs e)
     {
       // Ausführen im Haupttthread der Anwendung
       // (ist notwendig, da die Ausführungsreihenfolge nicht sichergestellt werden kann wenn

@@ -108,7 +108,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Marken
             this.BearbeiteMarke();
         }
 
-        private void DataGrid_Gruppen_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void DataGrid_Marken_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (dataGrid_Marken.SelectedItem != null)
             {
@@ -186,7 +186,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Marken
 
         }
 
-        private void DataGrid_Gruppen_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void DataGrid_Marken_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             UpdateGUI();
         }
@@ -203,7 +203,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Marken
             GUI.AktiviereButton(nav_loeschen, nav_bearbeiten.IsEnabled);
         }
 
-        private void DataGrid_Gruppen_Sorting(object sender, System.Windows.Controls.DataGridSortingEventArgs e)
+        private void DataGrid_Marken_Sorting(object sender, System.Windows.Controls.DataGridSortingEventArgs e)
         {
             // Deferred via the dispatcher because the grid applies the new order only after the
             // Sorting event has been handled.

@@ -43,27 +43,27 @@ namespace StammdatenVerwaltung.UserKomponenten.Marktplaetze
 
         // The user's current sort is read before ItemsSource is replaced, because the new DataView
         // starts unsorted.
-        if (dataGrid_Lager.ItemsSource != null)
+        if (dataGrid_Marktplaetze.ItemsSource != null)
         {
-          sortString = (dataGrid_Lager.ItemsSource as DataView).Sort;
+          sortString = (dataGrid_Marktplaetze.ItemsSource as DataView).Sort;
         }
         DataTable dt = new DataTable();
         using (var query = new NpgsqlCommand(@"select id, name, bemerkung from std.marktplaetze", conn))
         {
           var da = new NpgsqlDataAdapter(query);
           da.Fill(dt);
-          dataGrid_Lager.ItemsSource = dt.DefaultView;
+          dataGrid_Marktplaetze.ItemsSource = dt.DefaultView;
         }
         // Applied after binding so the reloaded rows keep the column order the user chose.
-        y42Tools.GUI.SortDataGrid(dataGrid_Lager, sortString);
+        y42Tools.GUI.SortDataGrid(dataGrid_Marktplaetze, sortString);
 
-        foreach (var item in dataGrid_Lager.Items)
+        foreach (var item in dataGrid_Marktplaetze.Items)
         {
           // Compared as strings, so the id column type does not matter.
           if ((item as DataRowView).Row["id"].ToString() == id.ToString())
           {
-            dataGrid_Lager.SelectedItem = item;
-            dataGrid_Lager.Focus();
+            dataGrid_Marktplaetze.SelectedItem = item;
+            dataGrid_Marktplaetze.Focus();
             break;
           }
         }
@@ -74,30 +74,30 @@ namespace StammdatenVerwaltung.UserKomponenten.Marktplaetze
 
     private void Nav_anfang_Click(object sender, RoutedEventArgs e)
     {
-      dataGrid_Lager.SelectedIndex = 0;
+      dataGrid_Marktplaetze.SelectedIndex = 0;
     }
 
     private void Nav_vor_Click(object sender, RoutedEventArgs e)
     {
-      if (dataGrid_Lager.Items.Count - 1 > dataGrid_Lager.SelectedIndex)
-        dataGrid_Lager.SelectedIndex += 1;
+      if (dataGrid_Marktplaetze.Items.Count - 1 > dataGrid_Marktplaetze.SelectedIndex)
+        dataGrid_Marktplaetze.SelectedIndex += 1;
     }
 
     private void Nav_zurueck_Click(object sender, RoutedEventArgs e)
     {
-      if (dataGrid_Lager.SelectedIndex > 0)
-        dataGrid_Lager.SelectedIndex -= 1;
+      if (dataGrid_Marktplaetze.SelectedIndex > 0)
+        dataGrid_Marktplaetze.SelectedIndex -= 1;
     }
 
     private void Nav_ende_Click(object sender, RoutedEventArgs e)
     {
-      dataGrid_Lager.SelectedIndex = dataGrid_Lager.Items.Count - 1;
+      dataGrid_Marktplaetze.SelectedIndex = dataGrid_Marktplaetze.Items.Count - 1;
     }
 
     private void Nav_reload_Click(object sender, RoutedEventArgs e)
     {
       // Remembers the selected id so the same row is selected again after the reload.
-      int id = dataGrid_Lager.SelectedItem == null ? 0 : Convert.ToInt32((dataGrid_Lager.SelectedItem as DataRowView).Row["id"]);
+      int id = dataGrid_Marktplaetze.SelectedItem == null ? 0 : Convert.ToInt32((dataGrid_Marktplaetze.SelectedItem as DataRowView).Row["id"]);
       HoleMarktplaetze(id);
     }
 
@@ -111,7 +111,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Marktplaetze
       BearbeiteMarktplaetze();
     }
 
-    private void DataGrid_Gruppen_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+    private void DataGrid_Marktplaetze_MouseDoubleClick(object sender, MouseButtonEventArgs e)
     {
       BearbeiteMarktplaetze();
     }
@@ -160,7 +160,7 @@ Bitte legen Sie zuerst ein Automatik-Lager an und versuchen Sie es danach erneut
       }
       else
       {
-        var row = dataGrid_Lager.SelectedItem as DataRowView;
+        var row = dataGrid_Marktplaetze.SelectedItem as DataRowView;
         if (row == null)
           return;
         id = Convert.ToInt32(row.Row["id"]);
@@ -180,7 +180,7 @@ Bitte legen Sie zuerst ein Automatik-Lager an und versuchen Sie es danach erneut
       {
         conn.Open();
 
-        var row = dataGrid_Lager.SelectedItem as DataRowView;
+        var row = dataGrid_Marktplaetze.SelectedItem as DataRowView;
         if (row == null)
           return;
         // Counts articles in the marketplace's automatic store (hat_automatik = 1, the only kind
@@ -201,7 +201,7 @@ Er kann deshalb nicht gelöscht werden.", "Löschen nicht möglich", MessageBoxB
           // The row is removed from the local table as well, so the grid updates without another
           // query.
           conn.Delete<Marktplatz>(row["id"]);
-          (dataGrid_Lager.ItemsSource as DataView).Table.Rows.Remove(row.Row);
+          (dataGrid_Marktplaetze.ItemsSource as DataView).Table.Rows.Remove(row.Row);
         }
       }
     
@@ -209,7 +209,7 @@ Er kann deshalb nicht gelöscht werden.", "Löschen nicht möglich", MessageBoxB
 
 
 
-    private void DataGrid_Gruppen_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    private void DataGrid_Marktplaetze_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       UpdateGUI();
     }
@@ -218,15 +218,15 @@ Er kann deshalb nicht gelöscht werden.", "Löschen nicht möglich", MessageBoxB
     {
       // Zurück follows Anfang and Vor follows Ende, because each pair is useless at the same
       // boundary. With no selection, SelectedIndex -1 differs from 0, so Anfang stays enabled.
-      GUI.AktiviereButton(nav_anfang, dataGrid_Lager.SelectedIndex != 0);
+      GUI.AktiviereButton(nav_anfang, dataGrid_Marktplaetze.SelectedIndex != 0);
       GUI.AktiviereButton(nav_zurueck, nav_anfang.IsEnabled);
-      GUI.AktiviereButton(nav_ende, dataGrid_Lager.SelectedIndex != dataGrid_Lager.Items.Count - 1);
+      GUI.AktiviereButton(nav_ende, dataGrid_Marktplaetze.SelectedIndex != dataGrid_Marktplaetze.Items.Count - 1);
       GUI.AktiviereButton(nav_vor, nav_ende.IsEnabled);
-      GUI.AktiviereButton(nav_bearbeiten, dataGrid_Lager.SelectedIndex != -1);
+      GUI.AktiviereButton(nav_bearbeiten, dataGrid_Marktplaetze.SelectedIndex != -1);
       GUI.AktiviereButton(nav_loeschen, nav_bearbeiten.IsEnabled);
     }
 
-    private void DataGrid_Lager_Sorting(object sender, DataGridSortingEventArgs e)
+    private void DataGrid_Marktplaetze_Sorting(object sender, DataGridSortingEventArgs e)
     {
       // Deferred, because SelectedIndex only reflects the new order once the sort has been
       // applied.

@@ -75,7 +75,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Preislisten {
         private void Nav_bearbeiten_Click(object sender, RoutedEventArgs e) {
             BearbeitePreisliste();
         }
-        private void DataGrid_Gruppen_MouseDoubleClick(object sender, MouseButtonEventArgs e) {
+        private void DataGrid_Preislisten_MouseDoubleClick(object sender, MouseButtonEventArgs e) {
             BearbeitePreisliste();
         }
         private void BearbeitePreisliste(bool neuePreisliste = false) {
@@ -116,7 +116,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Preislisten {
             }
         }
         #endregion Navigation
-        private void DataGrid_Gruppen_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private void DataGrid_Preislisten_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             UpdateGUI();
         }
         private void UpdateGUI() {
@@ -129,7 +129,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Preislisten {
             GUI.AktiviereButton(nav_bearbeiten, dataGrid_Preislisten.SelectedIndex != -1);
             GUI.AktiviereButton(nav_loeschen, nav_bearbeiten.IsEnabled);
         }
-        private void DataGrid_Gruppen_Sorting(object sender, DataGridSortingEventArgs e) {
+        private void DataGrid_Preislisten_Sorting(object sender, DataGridSortingEventArgs e) {
             // The grid applies a sort only after this event, so the button update is queued to run
             // once the new order is in place.
             this.Dispatcher.BeginInvoke(new Action(() => {

@@ -68,7 +68,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Steuersaetze {
         private void Nav_bearbeiten_Click(object sender, RoutedEventArgs e) {
             BearbeiteSteuersatz();
         }
-        private void DataGrid_Gruppen_MouseDoubleClick(object sender, MouseButtonEventArgs e) {
+        private void DataGrid_Steuersaetze_MouseDoubleClick(object sender, MouseButtonEventArgs e) {
             BearbeiteSteuersatz();
         }
         private void BearbeiteSteuersatz(bool neuerSteuersatz = false) {
@@ -95,7 +95,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Steuersaetze {
             }
         }
         #endregion Navigation
-        private void DataGrid_Gruppen_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+        private void DataGrid_Steuersaetze_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             UpdateGUI();
         }
         private void UpdateGUI() {
@@ -108,7 +108,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Steuersaetze {
             GUI.AktiviereButton(nav_bearbeiten, dataGrid_Steuersaetze.SelectedIndex != -1);
             GUI.AktiviereButton(nav_loeschen, nav_bearbeiten.IsEnabled);
         }
-        private void DataGrid_Gruppen_Sorting(object sender, DataGridSortingEventArgs e) {
+        private void DataGrid_Steuersaetze_Sorting(object sender, DataGridSortingEventArgs e) {
             // Deferred because the new sort order takes effect only after the Sorting event
             // returns.
             this.Dispatcher.BeginInvoke(new Action(() => {
