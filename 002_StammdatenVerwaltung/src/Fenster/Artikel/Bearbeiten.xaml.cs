@@ -360,9 +360,9 @@ namespace StammdatenVerwaltung.Fenster.Artikel
         {
 
             if (String.IsNullOrWhiteSpace(bezeichnung.Text))
-                Title = $"Artikel bearbeiten";
+                Title = "Artikel bearbeiten";
             else
-                Title = $"{bezeichnung.Text}";
+                Title = bezeichnung.Text;
 
             // The page indexes 0 to 7 must match the Tag values of the buttons and the order of
             // the TabItems.
@@ -379,12 +379,12 @@ namespace StammdatenVerwaltung.Fenster.Artikel
             // empty grid, -1 equals Count - 1, so "Ende" and "Vor" are disabled.
             GUI.AktiviereButton(nav_lg_anfang, (dataGrid_Lager.SelectedIndex != 0));
             GUI.AktiviereButton(nav_lg_zurueck, (nav_lg_anfang.IsEnabled));
-            GUI.AktiviereButton(nav_lg_ende, (dataGrid_Lager.SelectedIndex == dataGrid_Lager.Items.Count - 1) ? false : true);
+            GUI.AktiviereButton(nav_lg_ende, dataGrid_Lager.SelectedIndex != dataGrid_Lager.Items.Count - 1);
             GUI.AktiviereButton(nav_lg_vor, (nav_lg_ende.IsEnabled));
 
             GUI.AktiviereButton(nav_pl_anfang, (dataGrid_Preislisten.SelectedIndex != 0));
             GUI.AktiviereButton(nav_pl_zurueck, (nav_pl_anfang.IsEnabled));
-            GUI.AktiviereButton(nav_pl_ende, (dataGrid_Preislisten.SelectedIndex == dataGrid_Preislisten.Items.Count - 1) ? false : true);
+            GUI.AktiviereButton(nav_pl_ende, dataGrid_Preislisten.SelectedIndex != dataGrid_Preislisten.Items.Count - 1);
             GUI.AktiviereButton(nav_pl_vor, (nav_pl_ende.IsEnabled));
 
             // Hilfedatei
@@ -431,7 +431,7 @@ namespace StammdatenVerwaltung.Fenster.Artikel
             if (marke.SelectedValue != null)
                 daten.MarkeId = (long)marke.SelectedValue;
             else
-                daten.MarkeId = default(long?);
+                daten.MarkeId = null;
 
             daten.Artikelnummer = artikelnummer.Text;
             daten.ArtikelnummerHersteller = artikelnummer_hersteller.Text;
@@ -475,7 +475,7 @@ namespace StammdatenVerwaltung.Fenster.Artikel
             // Grundpreise
             daten.GrundpreisMenge = artikelmenge.Value;
             // A Bezugsmenge of 0 counts as not set and is stored as null.
-            daten.GrundpreisBezugMenge = default(int?);
+            daten.GrundpreisBezugMenge = null;
             if (bezugsmenge.Value != 0)
                 daten.GrundpreisBezugMenge = Convert.ToInt32(bezugsmenge.Value);
             daten.GrundpreisBezugEinheit = bezugseinheit.Text;

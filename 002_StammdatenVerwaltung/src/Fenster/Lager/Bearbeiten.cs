@@ -42,12 +42,12 @@ namespace StammdatenVerwaltung.Fenster.Lager
             name.Text = daten.Name;
             bemerkung.Text = daten.Bemerkung;
             // HatAutomatik is stored as 1 or 0; any other value shows as unticked.
-            hat_automatik.IsChecked = daten.HatAutomatik == 1 ? true : false;
+            hat_automatik.IsChecked = daten.HatAutomatik == 1;
 
             if (id > 0) id_lager.Content = "Lager-Id: " + id.ToString();
 
             // Nicht bei neuem Lager..
-            if ((id>0))
+            if (id > 0)
             {
                 // For an existing record the checkbox is hidden, so automation can only be
                 // switched on for a new record; the script button stays visible only if automation

@@ -57,7 +57,7 @@ namespace StammdatenVerwaltung.Fenster.Marktplaetze
                 foreach (DataRow row in dt.Rows)
                 {
                     // Each row becomes a Lager so the combo box can use the Id and Name paths.
-                    lager.Items.Add(new Lager() { Name = row["name"].ToString(), Id = Convert.ToInt64(row["id"].ToString()) });
+                    lager.Items.Add(new Lager() { Name = row["name"].ToString(), Id = Convert.ToInt64(row["id"]) });
                 }
             }
         }

@@ -46,10 +46,10 @@ namespace StammdatenVerwaltung.Fenster.Preislisten
                 name.Text = daten.Name;
                 bemerkung.Text = daten.Bemerkung;
                 // The database stores these flags as integers, 1 meaning true.
-                hat_automatik.IsChecked = daten.HatAutomatik == 1 ? true : false;
-                radioButton_brutto.IsChecked = daten.IstBrutto == 1 ? true : false;
+                hat_automatik.IsChecked = daten.HatAutomatik == 1;
+                radioButton_brutto.IsChecked = daten.IstBrutto == 1;
                 // Netto is exactly the inverse of Brutto, so one of the two is always checked.
-                radioButton_netto.IsChecked = radioButton_brutto.IsChecked == true ? false : true;
+                radioButton_netto.IsChecked = radioButton_brutto.IsChecked != true;
 
                 if (id > 0)
                 {

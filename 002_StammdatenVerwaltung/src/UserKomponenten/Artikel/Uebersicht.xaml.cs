@@ -219,7 +219,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Artikel
         {
             int id;
 
-            if (neuerArtikel == true)
+            if (neuerArtikel)
             {
                 Fenster.Artikel.Neu neu = new Fenster.Artikel.Neu();
                 neu.ShowDialog();

@@ -213,8 +213,8 @@ namespace StammdatenVerwaltung.UserKomponenten.Lager
         if (countArtikel > 0)
         {
           // Meldung
-          MessageBox.Show($"In diesem Lager befinden sich noch Artikel.\n\n" +
-                          $"Es kann deshalb nicht gelöscht werden."
+          MessageBox.Show("In diesem Lager befinden sich noch Artikel.\n\n" +
+                          "Es kann deshalb nicht gelöscht werden."
                           , "Löschen nicht möglich"
                           , MessageBoxButton.OK, MessageBoxImage.Hand);
          
@@ -237,9 +237,9 @@ namespace StammdatenVerwaltung.UserKomponenten.Lager
         if (countMarktplatz > 0)
         {
           // Meldung
-          MessageBox.Show($"Dieses Lager ist noch mindestens einem" +
-                          $" Marktplatz zugeordnet.\n\n" +
-                          $"Es kann deshalb nicht gelöscht werden."
+          MessageBox.Show("Dieses Lager ist noch mindestens einem" +
+                          " Marktplatz zugeordnet.\n\n" +
+                          "Es kann deshalb nicht gelöscht werden."
                           , "Löschen nicht möglich"
                           , MessageBoxButton.OK, MessageBoxImage.Hand);
 
@@ -248,9 +248,9 @@ namespace StammdatenVerwaltung.UserKomponenten.Lager
 
         // Confirmation comes only after both checks passed, so the user is not asked about a
         // deletion that would then be refused.
-        var r = MessageBox.Show($"Das Lager" +
-                                $" [{dvrow["name"].ToString()}] wird gelöscht." +
-                                $"\n\nSoll der Vorgang fortgesetzt werden?", "Lager löschen",
+        var r = MessageBox.Show("Das Lager" +
+                                $" [{dvrow["name"]}] wird gelöscht." +
+                                "\n\nSoll der Vorgang fortgesetzt werden?", "Lager löschen",
                            MessageBoxButton.YesNo, MessageBoxImage.Question);
         if (r == MessageBoxResult.Yes)
         {
@@ -287,19 +287,19 @@ namespace StammdatenVerwaltung.UserKomponenten.Lager
     void UpdateGUI()
     {
       // erste Zeile
-      GUI.AktiviereButton(nav_anfang, !(dataGrid_Lager.SelectedIndex == 0));
+      GUI.AktiviereButton(nav_anfang, dataGrid_Lager.SelectedIndex != 0);
 
       // eine Zeile nach vorn
       GUI.AktiviereButton(nav_zurueck, nav_anfang.IsEnabled);
 
       // letzte Zeile
-      GUI.AktiviereButton(nav_ende, !(dataGrid_Lager.SelectedIndex == (dataGrid_Lager.Items.Count - 1)));
+      GUI.AktiviereButton(nav_ende, dataGrid_Lager.SelectedIndex != dataGrid_Lager.Items.Count - 1);
 
       // eine Zeile nach hinten
       GUI.AktiviereButton(nav_vor, nav_ende.IsEnabled);
 
       // Bearbeiten/Löschen
-      GUI.AktiviereButton(nav_bearbeiten, dataGrid_Lager.SelectedIndex == -1 ? false : true);
+      GUI.AktiviereButton(nav_bearbeiten, dataGrid_Lager.SelectedIndex != -1);
       // Delete is enabled exactly when Edit is, which means only while a row is selected.
       GUI.AktiviereButton(nav_loeschen, nav_bearbeiten.IsEnabled);
     }

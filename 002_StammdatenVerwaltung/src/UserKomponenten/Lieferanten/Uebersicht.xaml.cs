@@ -222,9 +222,9 @@ namespace StammdatenVerwaltung.UserKomponenten.Lieferanten
         if (countArtikel > 0)
         {
           // Meldung
-          MessageBox.Show($"Dieser Lieferant ist noch Hauptlieferant" +
-                          $" mindestens eines Artikels.\n\n" +
-                          $"Es kann deshalb nicht gelöscht werden."
+          MessageBox.Show("Dieser Lieferant ist noch Hauptlieferant" +
+                          " mindestens eines Artikels.\n\n" +
+                          "Es kann deshalb nicht gelöscht werden."
                           , "Löschen nicht möglich"
                           , MessageBoxButton.OK, MessageBoxImage.Hand);
 
@@ -233,9 +233,9 @@ namespace StammdatenVerwaltung.UserKomponenten.Lieferanten
 
         // Confirmation is asked only after the reference check passed, so the user is never asked
         // about a deletion that would be refused.
-        var r = MessageBox.Show($"Der Lieferant" +
-                                $" [{dvrow["name"].ToString()}] wird gelöscht." +
-                                $"\n\nSoll der Vorgang fortgesetzt werden?", "Lieferant löschen",
+        var r = MessageBox.Show("Der Lieferant" +
+                                $" [{dvrow["name"]}] wird gelöscht." +
+                                "\n\nSoll der Vorgang fortgesetzt werden?", "Lieferant löschen",
                            MessageBoxButton.YesNo, MessageBoxImage.Question);
         if (r == MessageBoxResult.Yes)
         {
@@ -272,19 +272,19 @@ namespace StammdatenVerwaltung.UserKomponenten.Lieferanten
     void UpdateGUI()
     {
       // erste Zeile
-      GUI.AktiviereButton(nav_anfang, !(dataGrid_Lieferanten.SelectedIndex == 0));
+      GUI.AktiviereButton(nav_anfang, dataGrid_Lieferanten.SelectedIndex != 0);
 
       // eine Zeile nach vorn
       GUI.AktiviereButton(nav_zurueck, nav_anfang.IsEnabled);
 
       // letzte Zeile
-      GUI.AktiviereButton(nav_ende, !(dataGrid_Lieferanten.SelectedIndex == (dataGrid_Lieferanten.Items.Count - 1)));
+      GUI.AktiviereButton(nav_ende, dataGrid_Lieferanten.SelectedIndex != dataGrid_Lieferanten.Items.Count - 1);
 
       // eine Zeile nach hinten
       GUI.AktiviereButton(nav_vor, nav_ende.IsEnabled);
 
       // Bearbeiten/Löschen
-      GUI.AktiviereButton(nav_bearbeiten, dataGrid_Lieferanten.SelectedIndex == -1 ? false : true);
+      GUI.AktiviereButton(nav_bearbeiten, dataGrid_Lieferanten.SelectedIndex != -1);
       // Delete follows the Edit state, so both need a selected row.
       GUI.AktiviereButton(nav_loeschen, nav_bearbeiten.IsEnabled);
     }

@@ -120,7 +120,7 @@ namespace StammdatenVerwaltung.UserKomponenten.Marken
         {
             int id;
 
-            if (neueMarke == true)
+            if (neueMarke)
             {
                 // -1 tells the Bearbeiten dialog to create a new brand. The reload afterwards
                 // selects nothing, since no row has id -1.
