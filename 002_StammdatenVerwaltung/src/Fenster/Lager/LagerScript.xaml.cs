@@ -18,12 +18,12 @@ namespace StammdatenVerwaltung.Fenster.Lager
     /// </summary>
     public bool ResultOk { get; set; }
 
-    public Script(string scrpt)
+    public Script(string skript)
     {
       Handbuch = "admin";
       HilfeDatei = "lager-skript";
       InitializeComponent();
-      script.Text = scrpt;
+      script.Text = skript;
 
       Loaded += (sender, e) =>
       {

@@ -11,7 +11,7 @@ using y42Tools;
 namespace StammdatenVerwaltung.Fenster.Marktplaetze
 {
   /// <summary>
-  /// Interaktionslogik für MarktplaetzeScript.xaml
+  /// Interaktionslogik für MarktplaetzeScriptKategorien.xaml
   /// </summary>
   public partial class ScriptKategorien : FensterMitHilfe
   {
@@ -20,12 +20,12 @@ namespace StammdatenVerwaltung.Fenster.Marktplaetze
     /// </summary>
     public bool ResultOk { get; set; }
 
-    public ScriptKategorien(string scrpt)
+    public ScriptKategorien(string skript)
     {
       Handbuch = "admin";
       HilfeDatei = "kategorien-skript";
       InitializeComponent();
-      script.Text = scrpt;
+      script.Text = skript;
       Loaded += (sender, e) =>
       {
         script.Focus();

@@ -18,12 +18,12 @@ namespace StammdatenVerwaltung.Fenster.Preislisten
         /// </summary>
         public bool ResultOk { get; set; }
 
-        public Script(String scrpt)
+        public Script(String skript)
         {
             Handbuch = "admin";
             HilfeDatei = "preislisten-skript";
             InitializeComponent();
-            script.Text = scrpt;
+            script.Text = skript;
             this.Loaded += (object sender, RoutedEventArgs e) =>
             {
                 script.Focus();
@@ -102,18 +102,18 @@ namespace StammdatenVerwaltung.Fenster.Preislisten
    
             }");
             }
-            catch (csscript.CompilerException compile)
+            catch (csscript.CompilerException ex)
             {
                 // The compiler errors are taken from the exception's Data under the key "Errors".
-                var compilerErrors = (System.CodeDom.Compiler.CompilerErrorCollection)compile.Data["Errors"];
+                var compilerErrors = (System.CodeDom.Compiler.CompilerErrorCollection)ex.Data["Errors"];
 
                 string fehler = "";
                 foreach (System.CodeDom.Compiler.CompilerError err in compilerErrors)
                 {
-                    string fehler2 = err.ErrorText.Replace("y42Tools.Models.Std.Artikel", "Y42Artikel");
+                    string fehlertext = err.ErrorText.Replace("y42Tools.Models.Std.Artikel", "Y42Artikel");
                     // The body starts after nine lines of wrapper code, so subtracting 9 gives the
                     // line number as typed in the text box.
-                    fehler = fehler + "Zeile: " + (err.Line - 9) + " Spalte: " + err.Column + " Fehler: " + err.ErrorNumber + "\n" + fehler2 + "\n\n";
+                    fehler = fehler + "Zeile: " + (err.Line - 9) + " Spalte: " + err.Column + " Fehler: " + err.ErrorNumber + "\n" + fehlertext + "\n\n";
                 }
 
                 MessageBox.Show("In Ihrem Automatik-Skript wurde mindestens ein Fehler gefunden:\n\n" + fehler, "Skript-Fehler gefunden", MessageBoxButton.OK, MessageBoxImage.Information);

@@ -345,6 +345,6 @@ namespace StammdatenVerwaltung.UserKomponenten.Lager
     {
       Hilfe.ZeigeHilfe("st-lager");
     }
+    #endregion
   }
 }
-#endregion

@@ -331,6 +331,6 @@ namespace StammdatenVerwaltung.UserKomponenten.Lieferanten
     {
       Hilfe.ZeigeHilfe("st-lieferanten");
     }
+    #endregion
   }
 }
-#endregion
